@@ -33,7 +33,7 @@ namespace CurriculumAppAPI.Implementation
             {
                 if(APIManager.Instance.GetParentFunctionalityManager().IsParentLoggedIn)
                 {
-                    string selectedChildId = APIManager.Instance.GetSettingsManager().GetSetting<string>(_SettingIDForChildProfile);
+                    string selectedChildId = APIManager.Instance.GetSettingsManager().GetSetting<string>(_SettingIDForChildProfile, null);
                     // With no stored choice, the first listed child becomes selected and is
                     // persisted, so later reads return the same child even if order changes.
                     if(selectedChildId == null)

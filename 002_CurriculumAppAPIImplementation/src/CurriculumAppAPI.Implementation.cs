@@ -7,6 +7,7 @@ using MongoDB.Bson.Serialization;
 using Object = UnityEngine.Object;
 using CurriculumAppAPI.Interfaces;
 using CloudServicesClientCSharp;
+using Native = CloudServicesClientCSharp.NativeBridge_Base;
 using CurriculumAppAPI.Implementation.Data;
 using AOT;
 
@@ -391,7 +392,7 @@ namespace CurriculumAppAPI.Implementation
 				return APIManagerInstance.GetOrCreateManager(() => new DefaultsManager());
 			}
 
-			public IGameDataManager<TGameData> GetGameDataManager<TGameData>() where TGameData : class
+			public IGameDataManager<TGameData> GetGameDataManager<TGameData>() where TGameData : IGameData<TGameData>, new()
 			{
 				return APIManagerInstance.GetOrCreateManagerForGame(GameId, () => new GameDataManager<TGameData>(GameId));
 			}
@@ -405,7 +406,7 @@ namespace CurriculumAppAPI.Implementation
 
 	class BinaryManager
 	{
-		static NativeBridge_Base.DownloadBinaryCallback DOWNLOAD_BINARY_CALLBACK = null;
+		static Native.DownloadBinaryCallback DOWNLOAD_BINARY_CALLBACK = null;
 
 		private int _nextCallbackID = 0;
 		private IDictionary<int, Action> _pendingCallbacks = new Dictionary<int, Action>();
@@ -424,7 +425,7 @@ namespace CurriculumAppAPI.Implementation
 			APIManager.NativeBridge.CloudServices.DownloadBinary(APIManager.Instance.ParentIdForCloudServer, APIManager.Instance.ParentAccessTokenForCloudServer, guid, DOWNLOAD_BINARY_CALLBACK ?? (DOWNLOAD_BINARY_CALLBACK = OnBinaryDownloaded), callbackID);
 		}
 
-		[MonoPInvokeCallback(typeof(NativeBridge_Base.DownloadBinaryCallback))]
+		[MonoPInvokeCallback(typeof(Native.DownloadBinaryCallback))]
 		static void OnBinaryDownloaded(int callbackID)
 		{
 			var binaryManager = APIManager.Instance.GetBinaryManager();
@@ -532,6 +533,8 @@ namespace CurriculumAppAPI.Implementation.Data
 			TableName = tableName;
             GameId = gameID;
 			_isDataChildSpecificOverride = isDataChildSpecific;
+			// The defaults a game provided fill the rows this table's scope does not have yet.
+			MergeWithDefaultData();
 		}
 
 		static void Initialize()

@@ -2,7 +2,8 @@ using System;
 using System.Runtime.InteropServices;
 using AOT;
 using CloudServicesClientCSharp;
-using CloudServicesClientCSharp.NativeHelpers;
+using Native = CloudServicesClientCSharp.NativeBridge_Base;
+using static CloudServicesClientCSharp.NativeHelpers;
 using CurriculumAppAPI.Interfaces;
 using MongoDB.Bson;
 
@@ -22,7 +23,7 @@ namespace CurriculumAppAPI.Implementation
         /// </summary>
         static DynamicLibrary DynamicLibrary;
 
-        static NativeBridge_Base.MergeCallback s_NativeMergeCallback;
+        static Native.MergeCallback s_NativeMergeCallback;
 
         public GameDataCloudServices(GameDataMergeCallback callback)
         {
@@ -50,7 +51,7 @@ namespace CurriculumAppAPI.Implementation
         /// <summary>
         /// Required for static callbacks from native code on ahead-of-time compiled platforms.
         /// </summary>
-        [MonoPInvokeCallback(typeof(NativeBridge_Base.MergeCallback))]
+        [MonoPInvokeCallback(typeof(Native.MergeCallback))]
         static void Merge(IntPtr _localBsonArray, int _localBsonArrayLength, IntPtr _remoteBsonArray, int _remoteBsonArrayLength, out IntPtr _mergedBsonData, out int _mergedBsonDataLength)
         {
             // Both inputs are copied into managed arrays before merging because the native buffers

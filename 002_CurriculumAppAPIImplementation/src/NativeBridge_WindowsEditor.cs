@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using CloudServicesClientCSharp;
-using CloudServicesClientCSharp.NativeHelpers;
+using static CloudServicesClientCSharp.NativeHelpers;
 using UnityEngine;
 
 namespace CurriculumAppAPI.Implementation

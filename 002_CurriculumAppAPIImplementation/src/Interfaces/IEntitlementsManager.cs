@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace CurriculumAppAPI.Interfaces
+{
+	public interface IEntitlementsManager
+	{
+		bool HasEntitlement(string key);
+		IEnumerable<string> Entitlements { get; }
+	}
+}

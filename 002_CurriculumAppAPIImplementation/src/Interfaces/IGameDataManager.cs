@@ -1,0 +1,8 @@
+namespace CurriculumAppAPI.Interfaces
+{
+	public interface IGameDataManager<TGameData> : IGameDataManagerBase
+	{
+		TGameData GameData { get; set; }
+		void MergeDefaultUserSaveData();
+	}
+}

@@ -1,0 +1,8 @@
+namespace CurriculumAppAPI.Interfaces
+{
+	public interface IGameDataManagerBase
+	{
+		void EnsureDataIsSaved();
+		void EnsureDataIsLoaded();
+	}
+}

@@ -1,0 +1,6 @@
+namespace CurriculumAppAPI.Interfaces
+{
+	public interface IPinManager
+	{
+	}
+}

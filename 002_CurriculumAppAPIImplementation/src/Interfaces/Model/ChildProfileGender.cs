@@ -1,0 +1,7 @@
+namespace CurriculumAppAPI.Interfaces.Model
+{
+	public enum ChildProfileGender
+	{
+		Unspecified,
+	}
+}

@@ -1,0 +1,7 @@
+namespace CurriculumAppAPI.Interfaces.Model
+{
+	public interface IShopItem
+	{
+		string ProviderID { get; }
+	}
+}
