@@ -25,6 +25,7 @@ namespace CurriculumAppAPI.Tests
 				Assert.True(parentArea.IsParentLoggedIn);
 				parentArea.OpenParentUI(() => closed++);
 				Assert.True(APIManager.NativeBridge.IsParentFunctionalityOpen());
+				Assert.Equal("child app;", StandIn.Kept("ParentFunctionalityRequest"));
 
 				StandIn.CloseParentFunctionality();
 				Assert.False(APIManager.NativeBridge.IsParentFunctionalityOpen());

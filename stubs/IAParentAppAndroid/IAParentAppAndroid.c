@@ -471,7 +471,9 @@ void ParentAPI_SetRestorePurchaseCallback(const char *gameObjectName, const char
 
 void ParentAPI_OpenParentFunctionality(int isChildApp, VoidCallback closeCallback, const char *deepLink)
 {
-	keep("ParentFunctionalityDeepLink", deepLink);
+	char request[1024];
+	snprintf(request, sizeof request, "%s;%s", isChildApp ? "child app" : "parent app", TEXT(deepLink));
+	keep("ParentFunctionalityRequest", request);
 	g_parentUIClose = closeCallback;
 	g_parentUIOpen = 1;
 }
