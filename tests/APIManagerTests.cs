@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using CurriculumAppAPI.Implementation;
 using MongoDB.Bson;
+using MongoDB.Bson.Serialization;
 using Xunit;
 
 namespace CurriculumAppAPI.Tests
@@ -21,6 +22,19 @@ namespace CurriculumAppAPI.Tests
 				Assert.Equal("Android", StandIn.Kept("Platform"));
 				session.Api.ExecuteCallback("InitializeComplete");
 				Assert.Equal(1, session.InitCallbacks);
+			}
+		}
+
+		[Fact]
+		public void InitializeAfterUninitializeStartsTheNativeLibraryAgain()
+		{
+			using (var session = new Session())
+			{
+				session.Api.Uninitialize();
+				session.Api.Initialize(() => session.InitCallbacks++, "Android");
+				Assert.Equal(2, session.InitCallbacks);
+				session.Cloud.SetRow("Notes", Session.Parent, Session.Token, "", "", "a", new BsonDocument("Text", "kept").ToBson());
+				Assert.Equal("kept", BsonSerializer.Deserialize<BsonDocument>(session.Cloud.GetRow("Notes", Session.Parent, Session.Token, "", "", "a"))["Text"].AsString);
 			}
 		}
 

@@ -103,5 +103,20 @@ namespace CurriculumAppAPI.Tests
 				Assert.Equal(new byte[] { 1, 2, 3 }, session.Cloud.GetBinary("guid-1"));
 			}
 		}
+
+		[Fact]
+		public void DownloadBinariesCompletesOnceAfterEveryDownload()
+		{
+			using (var session = new Session())
+			{
+				session.Cloud.StoreBinary("guid-1", new byte[] { 1 });
+				session.Cloud.PushTablesToServer(Session.Parent, Session.Token);
+
+				session.Restart("device-2");
+				var downloadedAtCompletion = new List<bool>();
+				session.Api.GetBinaryManager().DownloadBinaries(new[] { "", "guid-1" }, () => downloadedAtCompletion.Add(session.Cloud.IsBinaryDownloaded("guid-1")));
+				Assert.Equal(new[] { true }, downloadedAtCompletion);
+			}
+		}
 	}
 }

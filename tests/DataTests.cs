@@ -87,7 +87,6 @@ namespace CurriculumAppAPI.Tests
 			}
 		}
 
-		// GameDataManager registers its type's class map once per process: one type per test.
 		[Serializable] public class LoadedSave : IGameData<LoadedSave> { public int Level { get; set; } public int Stars { get; set; } public LoadedSave MergeWith(LoadedSave other) { return new LoadedSave { Level = Math.Max(Level, other.Level), Stars = Math.Max(Stars, other.Stars) }; } }
 		[Serializable] public class SavedSave : IGameData<SavedSave> { public int Level { get; set; } public SavedSave MergeWith(SavedSave other) { return this; } }
 		[Serializable] public class DefaultSave : IGameData<DefaultSave> { public int Level { get; set; } public string Hat { get; set; } public DefaultSave MergeWith(DefaultSave other) { return new DefaultSave { Level = Level, Hat = Hat ?? other.Hat }; } }
@@ -129,6 +128,7 @@ namespace CurriculumAppAPI.Tests
 				session.Api.SyncWithServer();
 				var row = BsonSerializer.Deserialize<BsonDocument>(session.Cloud.GetRow("GameData", Session.Parent, Session.Token, "", "game-1", "GameData"));
 				Assert.Equal(4, row["Level"].AsInt32);
+				Assert.Equal(4, session.Api.GetGameAPIManager("game-1").GetGameDataManager<SavedSave>().GameData.Level);
 			}
 		}
 

@@ -80,7 +80,7 @@ namespace CloudServicesClientCSharp
 
 					// Any loader error text is only logged in debug builds, and a non-null result
 					// still depends on symbolPtr.
-					var error = NativeHelpers.dlerror();
+					var error = _libraryType == LibraryType.OSX ? NativeHelpers.dlerror() : IntPtr.Zero;
 					if (error != IntPtr.Zero)
 					{
 						if (Debug.isDebugBuild) { Debug.Log("Error for getting Symbol " + symbol + " is: " + Marshal.PtrToStringAnsi(error)); }

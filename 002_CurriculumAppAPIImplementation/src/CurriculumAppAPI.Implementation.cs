@@ -220,6 +220,7 @@ namespace CurriculumAppAPI.Implementation
         public void Uninitialize()
         {
 			NativeBridge.Deinitialize();
+			_hasInitializedNativeBridge = false;
 		}
 
 		public IChildProfileManager GetChildProfileManager()
@@ -458,7 +459,7 @@ namespace CurriculumAppAPI.Implementation
 			{
 				if (string.IsNullOrEmpty(guid))
 				{
-					completeCallback();
+					aggregatedCompleteCallback();
 				}
 				else
 				{

@@ -29,7 +29,7 @@ namespace CurriculumAppAPI.Implementation
             m_gameID = gameID;
             // Extra elements are ignored so stored documents with fields unknown to this type
             // still deserialize.
-            BsonClassMap.RegisterClassMap<TGameData>(cm => {
+            BsonClassMap.TryRegisterClassMap<TGameData>(cm => {
                 cm.AutoMap();
                 cm.SetIgnoreExtraElements(true);
             });

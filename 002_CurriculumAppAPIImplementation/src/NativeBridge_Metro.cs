@@ -13,7 +13,7 @@ namespace CurriculumAppAPI.Implementation
 	{
 		//Native c++ library functions
 		[DllImport ("ParentAPI.Windows.dll", EntryPoint = "sqlite3_open")]
-		public static extern int sqlite3_open([MarshalAs(UnmanagedType.LPStr)] string filename, out IntPtr db);
+		public static extern int sqlite3_open([MarshalAs((UnmanagedType)48 /* LPUTF8Str: SQLite takes a UTF-8 path */)] string filename, out IntPtr db);
 		[DllImport ("ParentAPI.Windows.dll", EntryPoint = "sqlite3_close")]
 		public static extern int sqlite3_close(IntPtr db);
 		/// <summary>

@@ -10,7 +10,7 @@ namespace CurriculumAppAPI.Implementation
 		/// separate SQLite DLL is loaded.
 		/// </summary>
 		[DllImport ("ParentAPI.Windows.dll")]
-		public static extern int sqlite3_open([MarshalAs(UnmanagedType.LPStr)] string filename, out IntPtr db);
+		public static extern int sqlite3_open([MarshalAs((UnmanagedType)48 /* LPUTF8Str: SQLite takes a UTF-8 path */)] string filename, out IntPtr db);
 		[DllImport ("ParentAPI.Windows.dll")]
 		public static extern int sqlite3_close(IntPtr db);
 		[DllImport ("ParentAPI.Windows.dll")]

@@ -18,7 +18,7 @@ namespace CurriculumAppAPI.Implementation
 		//===========================================================================================================================
 
 		[UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-		public delegate int DELEGATE_sqlite3_open([MarshalAs(UnmanagedType.LPStr)] string filename, out IntPtr db);
+		public delegate int DELEGATE_sqlite3_open([MarshalAs((UnmanagedType)48 /* LPUTF8Str: SQLite takes a UTF-8 path */)] string filename, out IntPtr db);
 		/// <summary>
 		/// All delegates are static and stay null until LoadFunctions assigns them, so calling any
 		/// wrapper before Initialize fails.
@@ -606,6 +606,16 @@ namespace CurriculumAppAPI.Implementation
 			ParentAPI_PurchaseShopItem = DynamicLibrary.GetSymbol<DELEGATE_ParentAPI_PurchaseShopItem>("ParentAPI_PurchaseShopItem");
 			ParentAPI_RestorePurchases = DynamicLibrary.GetSymbol<DELEGATE_ParentAPI_RestorePurchases>("ParentAPI_RestorePurchases");
 			ParentAPI_SwitchAppsForShopItem = DynamicLibrary.GetSymbol<DELEGATE_ParentAPI_SwitchAppsForShopItem>("ParentAPI_SwitchAppsForShopItem");
+			ParentAPI_GiveEntitlement = DynamicLibrary.GetSymbol<DELEGATE_ParentAPI_GiveEntitlement>("ParentAPI_GiveEntitlement");
+			ParentAPI_SetEnvironmentKey = DynamicLibrary.GetSymbol<DELEGATE_ParentAPI_SetEnvironmentKey>("ParentAPI_SetEnvironmentKey");
+			ParentAPI_SetInitCompleteCallback = DynamicLibrary.GetSymbol<DELEGATE_ParentAPI_SetInitCompleteCallback>("ParentAPI_SetInitCompleteCallback");
+			ParentAPI_SetParentAPICloseCallback = DynamicLibrary.GetSymbol<DELEGATE_ParentAPI_SetParentAPICloseCallback>("ParentAPI_SetParentAPICloseCallback");
+			ParentAPI_SetArtifactViewerCallback = DynamicLibrary.GetSymbol<DELEGATE_ParentAPI_SetArtifactViewerCallback>("ParentAPI_SetArtifactViewerCallback");
+			ParentAPI_SetShopViewerCallback = DynamicLibrary.GetSymbol<DELEGATE_ParentAPI_SetShopViewerCallback>("ParentAPI_SetShopViewerCallback");
+			ParentAPI_SetShopAvailableCallback = DynamicLibrary.GetSymbol<DELEGATE_ParentAPI_SetShopAvailableCallback>("ParentAPI_SetShopAvailableCallback");
+			ParentAPI_SetPurchaseShopItemCallback = DynamicLibrary.GetSymbol<DELEGATE_ParentAPI_SetPurchaseShopItemCallback>("ParentAPI_SetPurchaseShopItemCallback");
+			ParentAPI_SetRestorePurchaseCallback = DynamicLibrary.GetSymbol<DELEGATE_ParentAPI_SetRestorePurchaseCallback>("ParentAPI_SetRestorePurchaseCallback");
+			ParentAPI_SetABTestingClientID = DynamicLibrary.GetSymbol<DELEGATE_ParentAPI_SetABTestingClientID>("ParentAPI_SetABTestingClientID");
 
 		}
 
